@@ -34,10 +34,15 @@ namespace KNmGNHExWCF
             return host;
         }
 
-        Tuple<string, string> Key(string provider)
+        void CheckLogin()
         {
             if (user == null)
                 throw new FaultException("The session has not logged in");
+        }
+
+        Tuple<string, string> Key(string provider)
+        {
+            CheckLogin();
             return Tuple.Create(company, provider);
         }
 
@@ -74,15 +79,15 @@ namespace KNmGNHExWCF
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
-            Key(ProviderName);
+            CheckLogin();
             return string.Join(",", Data);
         }
 
         public object AS_GetProviderNames()
         {
-            Key("");
+            CheckLogin();
             lock (records)
-                return string.Join(";", records.Keys.Where(k => k.Item1 == company && records[k].Count > 0).Select(k => k.Item2));
+                return string.Join(";", records.Keys.Where(k => k.Item1 == company).Select(k => k.Item2));
         }
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
@@ -94,7 +99,7 @@ namespace KNmGNHExWCF
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            Key(ProviderName);
+            CheckLogin();
             OwnerData = RequestType;
             return Row;
         }
@@ -124,46 +129,46 @@ namespace KNmGNHExWCF
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Key("");
+            CheckLogin();
             pDataOUT = pDataIN.Reverse().ToArray();
             return pDataIN.Length;
         }
 
         public DateTime BuscarFechaServidor()
         {
-            Key("");
+            CheckLogin();
             return DateTime.Now;
         }
 
         public void ActualizarSalidas(string pStCodProg)
         {
-            Key("");
+            CheckLogin();
             Require(pStCodProg, "pStCodProg");
             Console.WriteLine("ActualizarSalidas " + pStCodProg + " " + user);
         }
 
         public void BuscarPathProgramaArreglo(object[] pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object[] pDataOUT)
         {
-            Key("");
+            CheckLogin();
             pDataOUT = pArrPrograma.Select(p => (object)(p + ".exe")).ToArray();
         }
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Key("");
+            CheckLogin();
             Console.WriteLine("GenerarRMT " + string.Join(" ", pDataIN));
             return pDataIN.Length;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Key("");
+            CheckLogin();
             company = Convert.ToString(pDataIN[0]);
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Key("");
+            CheckLogin();
             pDataOUT = null;
             pStError = "";
             if (string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
