@@ -43,11 +43,11 @@ public class AppServerBridgeTests : IDisposable
         Login(user, out dataOut, out error);
     }
 
-    object Apply(string provider, string text)
+    void Apply(string provider, string text)
     {
         int errors;
         object owner = null;
-        return bridge.AS_ApplyUpdates(provider, Encoding.UTF8.GetBytes(text), 0, out errors, ref owner);
+        bridge.AS_ApplyUpdates(provider, Encoding.UTF8.GetBytes(text), 0, out errors, ref owner);
     }
 
     string Records(string provider, int count, out int recsOut)
