@@ -1,6 +1,5 @@
 //Hace la parte del cliente Delphi: Client <host:port> <service> <user> <provider> [text]
 using System;
-using System.Runtime.InteropServices;
 using System.Text;
 using KNmGNHExBD;
 
@@ -27,7 +26,7 @@ class Program
             bridge.Dispose();
             return 0;
         }
-        catch (COMException e)
+        catch (Exception e) //Por COM, el cliente Delphi recibe toda excepcion como error
         {
             Console.WriteLine(e.Message);
             return 1;
