@@ -30,7 +30,7 @@ namespace KNmGNHExWCF
         public static ServiceHost Host(int port)
         {
             var host = new ServiceHost(typeof(Server));
-            host.AddServiceEndpoint(typeof(IKNmGNHExWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/KNmGNHExWCF");
+            host.AddServiceEndpoint(typeof(IKNmGNHExWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + port + "/KNmGNHExWCF");
             return host;
         }
 
