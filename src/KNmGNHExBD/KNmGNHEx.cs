@@ -10,7 +10,7 @@ namespace KNmGNHExBD
     [Guid("57B94884-58B5-4594-BB9E-DCAE071B9880")]
     public interface IAppServerBridge
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string serverAddress, string serviceName);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -32,8 +32,8 @@ namespace KNmGNHExBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_serverAddress;
+        string g_serviceName;
 
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -45,7 +45,7 @@ namespace KNmGNHExBD
         void InicializaServer()
         {
             //Inicializa la conexion al Servidor
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_serverAddress, g_serviceName);
 
             //Loguea al Usuario en el Servidor
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -54,12 +54,12 @@ namespace KNmGNHExBD
         }
 
         //Metodo para inicializar el Cliente
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string serverAddress, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_serverAddress = serverAddress;
+            g_serviceName = serviceName;
 
-            com = new ServiceWrapper<IKNmGNHExWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmGNHExWCF>(serverAddress, serviceName).Channel;
 
         }
 

@@ -2,14 +2,14 @@ namespace KactusDiscovery
 {
     using System.ServiceModel;
 
-    //Abre el canal WCF de contrato T hacia net.tcp://{valueA}/{valueB} (valueA: servidor:puerto, valueB: nombre del servicio)
+    //Abre el canal WCF de contrato T hacia net.tcp://{serverAddress}/{serviceName} (serverAddress: servidor:puerto)
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string serverAddress, string serviceName)
         {
-            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress("net.tcp://" + serverAddress + "/" + serviceName));
             Channel = factory.CreateChannel();
         }
     }
