@@ -65,12 +65,9 @@ namespace KNmGNHExBD
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object r;
-
             try
             {
-                r = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return r == null ? DBNull.Value : r;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
             catch (FaultException e)
             {
@@ -79,16 +76,12 @@ namespace KNmGNHExBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object a;
-                a = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return a == null ? DBNull.Value : a;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object a;
-                a = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return a == null ? DBNull.Value : a;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
             catch (Exception x)
             {
@@ -103,18 +96,16 @@ namespace KNmGNHExBD
             if (Params is DBNull)
                 Params = "";
             object[] a;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 a = (object[])Params;
             else
             {
                 a = new object[1];
                 a[0] = Params;
             }
-            object r;
-
             try
             {
-                r = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref a, ref OwnerData);
+                object r = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref a, ref OwnerData);
                 Params = "";
                 return r;
             }
@@ -125,16 +116,14 @@ namespace KNmGNHExBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object b;
-                b = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref a, ref OwnerData);
+                object b = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref a, ref OwnerData);
                 Params = "";
                 return b;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object b;
-                b = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref a, ref OwnerData);
+                object b = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref a, ref OwnerData);
                 Params = "";
                 return b;
             }
@@ -282,9 +271,8 @@ namespace KNmGNHExBD
             {
                 g_data_in = p_data_in;
 
-                object[] pDataIN = (object[])p_data_in;
                 object[] pDataOUT;
-                var r = com.ProgramLogin((object[])pDataIN, out pDataOUT, out p_txtError);
+                var r = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
 
                 return r;
@@ -399,9 +387,8 @@ namespace KNmGNHExBD
         {
             try
             {
-                object[] _pArrPrograma = (object[])pArrPrograma;
                 object[] _pDataOUT;
-                com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
                 pDataOUT = _pDataOUT;
             }
             catch (FaultException e)
@@ -426,9 +413,7 @@ namespace KNmGNHExBD
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-                int _r = com.GenerarRMT(_pDataIN);
-                return _r;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -452,8 +437,7 @@ namespace KNmGNHExBD
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-                com.AsignaEmpresa(_pDataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -477,10 +461,9 @@ namespace KNmGNHExBD
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;
 
-                int _r = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int _r = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
 
                 return _r;
@@ -492,10 +475,9 @@ namespace KNmGNHExBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;
 
-                int _r = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int _r = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
 
                 return _r;
@@ -503,10 +485,9 @@ namespace KNmGNHExBD
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;
 
-                int _r = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int _r = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
 
                 return _r;
